@@ -71,7 +71,7 @@ namespace ObsaRo
                 Application.SetCompatibleTextRenderingDefault(false);
                 // A specific culture such as fr-FR is not neutral, so its Parent (fr) supplies the
                 // name; a neutral culture is used as it is.
-                if ((Thread.CurrentThread.CurrentCulture.CultureTypes & CultureTypes.NeutralCultures) != 0)
+                if (Thread.CurrentThread.CurrentCulture.IsNeutralCulture)
                 {
                     g_defaultLanguageName = Thread.CurrentThread.CurrentCulture.EnglishName;
                 }
@@ -135,7 +135,7 @@ namespace ObsaRo
                                     installPath += "\\";
                                     installPath += gameExe;
                                     System.Guid earlyGuid;
-                                    if (RetrieveGUIDForApplication(installPath, out earlyGuid) != Success)
+                                    if (RetrieveGUIDForApplication(installPath, out earlyGuid) == Success)
                                     {
                                         UpdateIExploreInstance(earlyGuid);
                                     }

@@ -48,7 +48,7 @@ namespace ObsaRo.Helpers
                     // for de-DE. It must match the "language" attribute in the file.
                     if (string.IsNullOrEmpty(s_cultureName))
                     {
-                        if ((Thread.CurrentThread.CurrentCulture.CultureTypes & CultureTypes.NeutralCultures) != 0)
+                        if (Thread.CurrentThread.CurrentCulture.IsNeutralCulture)
                         {
                             s_cultureName = Thread.CurrentThread.CurrentCulture.Name;
                         }

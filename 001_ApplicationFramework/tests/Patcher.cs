@@ -1,0 +1,150 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml;
+using System.Xml.Linq;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ObsaRo.Tests
+{
+    /// <summary>
+    /// A temporary registry, installation and patch folder, and runs of ObsaRo's Main in a fresh
+    /// AppDomain (its state is static) with its dialogs answered as a user would.
+    /// </summary>
+    public sealed class Patcher : IDisposable
+    {
+        public static readonly string OutputDir = AppDomain.CurrentDomain.BaseDirectory;
+        public const string Title = "DORBETOR Rally Patcher v1.0.0 - DORBETOR";
+        public const string RevoTitle = "DORBETOR Rally Revo Patcher v1.0.0 - DORBETOR";
+
+        public readonly string Root = Path.Combine(Path.GetTempPath(), "obsaro-" + Guid.NewGuid().ToString("N"));
+        public string PatchDir { get { return Path.Combine(Root, "patch"); } }
+        public string GameDir { get { return Path.Combine(Root, "game") + "/"; } }
+        /// <summary>What the program and the native stand-ins wrote to standard output in the last run.</summary>
+        public string Output;
+
+        public Patcher()
+        {
+            Directory.CreateDirectory(PatchDir);
+            File.Copy(Path.Combine(OutputDir, "ObsaRo.lang_raw"), Path.Combine(PatchDir, "ObsaRo.lang_raw"));
+        }
+
+        /// <summary>Writes what the game's installer leaves under HKLM\SOFTWARE\DORBETOR\key.</summary>
+        public void Install(string key, string language, string sku, bool withInstallDir = true)
+        {
+            string keyDir = Path.Combine(Root, "registry", "LocalMachine", "software", "dorbetor", key.ToLowerInvariant());
+            Directory.CreateDirectory(keyDir);
+            Directory.CreateDirectory(GameDir);
+            File.WriteAllText(GameDir + key + ".exe", "game");
+            new XElement("values", Value("language", language), Value("sku", sku),
+                         withInstallDir ? Value("installdir", GameDir) : null).Save(Path.Combine(keyDir, "values.xml"));
+        }
+
+        static XElement Value(string name, string value)
+        {
+            return new XElement("value", new XAttribute("name", name), new XAttribute("type", "string"), value);
+        }
+
+        /// <summary>Puts a file into the patch folder; the path is written with backslashes as in a manifest.</summary>
+        public void AddFile(string manifestPath, string text)
+        {
+            string path = Path.Combine(PatchDir, manifestPath.Replace('\\', '/'));
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, text);
+        }
+
+        public void Manifest(string edition, params string[] lines)
+        {
+            File.WriteAllText(Path.Combine(PatchDir, "Manifest." + edition + ".txt"), string.Join("\n", lines));
+        }
+
+        /// <summary>The translation of a key in ObsaRo.lang_raw.</summary>
+        public static string Text(string language, string key)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(Path.Combine(OutputDir, "ObsaRo.lang_raw"));
+            return doc.SelectSingleNode(string.Format("//stringresource[@resourceid='{0}']/translatedstring[@language='{1}']/*/*/@value", key, language)).Value;
+        }
+
+        /// <summary>
+        /// Runs Main under the culture (as LANG would set it), answering its dialogs in turn with
+        /// answers (then OK), and returns each dialog as "caption|text".
+        /// </summary>
+        public string[] Run(string culture, params DialogResult[] answers)
+        {
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
+            Environment.CurrentDirectory = PatchDir;
+            AppDomainSetup setup = new AppDomainSetup();
+            setup.ApplicationBase = OutputDir;
+            AppDomain domain = AppDomain.CreateDomain("ObsaRo", null, setup);
+            string outputFile = Path.Combine(Root, "stdout.txt");
+            int savedStdout = dup(1);
+            int file = open(outputFile, 577 /* O_WRONLY | O_CREAT | O_TRUNC */, 420);
+            dup2(file, 1);
+            try
+            {
+                DialogAnswerer answerer = (DialogAnswerer)domain.CreateInstanceAndUnwrap(typeof(DialogAnswerer).Assembly.FullName, typeof(DialogAnswerer).FullName);
+                return answerer.Run(Path.Combine(OutputDir, "ObsaRo.exe"), culture, answers);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                dup2(savedStdout, 1);
+                close(file);
+                close(savedStdout);
+                Output = File.ReadAllText(outputFile);
+                Environment.CurrentDirectory = OutputDir;
+            }
+        }
+
+        [DllImport("libc")] static extern int dup(int fd);
+        [DllImport("libc")] static extern int dup2(int fd, int fd2);
+        [DllImport("libc")] static extern int open(string path, int flags, int mode);
+        [DllImport("libc")] static extern int close(int fd);
+
+        public void Dispose()
+        {
+            foreach (string file in Directory.GetFiles(Root, "*", SearchOption.AllDirectories))
+                File.SetAttributes(file, FileAttributes.Normal);
+            Directory.Delete(Root, true);
+        }
+    }
+
+    /// <summary>Lives in the run's AppDomain: answers Mono's MessageBoxForm while Main waits on it.</summary>
+    public sealed class DialogAnswerer : MarshalByRefObject
+    {
+        public string[] Run(string exePath, string culture, DialogResult[] answers)
+        {
+            Thread.CurrentThread.CurrentCulture = new CultureInfo(culture);
+            List<string> dialogs = new List<string>();
+            List<Form> answered = new List<Form>();
+            FieldInfo messageField = typeof(MessageBox).GetNestedType("MessageBoxForm", BindingFlags.NonPublic)
+                                                       .GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+            timer.Interval = 50;
+            timer.Tick += delegate
+            {
+                foreach (Form form in new ArrayList(Application.OpenForms))
+                {
+                    if (form.GetType() != messageField.DeclaringType || answered.Contains(form))
+                        continue;
+                    answered.Add(form);
+                    dialogs.Add(form.Text + "|" + messageField.GetValue(form));
+                    form.DialogResult = dialogs.Count <= answers.Length ? answers[dialogs.Count - 1] : DialogResult.OK;
+                }
+            };
+            timer.Start();
+            AppDomain.CurrentDomain.ExecuteAssembly(exePath);
+            timer.Stop();
+            Console.Out.Flush();
+            return dialogs.ToArray();
+        }
+    }
+}
