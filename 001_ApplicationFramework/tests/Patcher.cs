@@ -21,8 +21,6 @@ namespace ObsaRo.Tests
     public sealed class Patcher : IDisposable
     {
         public static readonly string OutputDir = AppDomain.CurrentDomain.BaseDirectory;
-        public const string Title = "DORBETOR Rally Patcher v1.0.0 - DORBETOR";
-        public const string RevoTitle = "DORBETOR Rally Revo Patcher v1.0.0 - DORBETOR";
 
         public readonly string Root = Path.Combine(Path.GetTempPath(), "obsaro-" + Guid.NewGuid().ToString("N"));
         public string PatchDir { get { return Path.Combine(Root, "patch"); } }
@@ -144,6 +142,16 @@ namespace ObsaRo.Tests
             AppDomain.CurrentDomain.ExecuteAssembly(exePath);
             timer.Stop();
             Console.Out.Flush();
+            // Main holds its single-instance mutex for the life of the process, which here goes on
+            // to the next run: let it go as the end of the process would. (When a test held it
+            // first, on this same thread, this lets that hold go.)
+            Mutex running = (Mutex)Assembly.LoadFrom(exePath).GetType("ApplicationFramework.Helpers.RuntimeHelper")
+                                           .GetField("s_sync", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            if (running != null)
+            {
+                running.ReleaseMutex();
+                running.Close();
+            }
             return dialogs.ToArray();
         }
     }
