@@ -911,7 +911,7 @@ namespace SeltaLia
             // Below shader version 2.0 the list still holds the device version, but listeners are
             // told the hardware falls short.
             if (caps.VertexShaderVersion < new Version(2, 0))
-                OnInsufficientCapabilityDetected();
+                OnInsufficientCapabilityDetected(caps.VertexShaderVersion);
             m_shaderLevelComboBox.SelectedItem = version;
 
             // Sorting is switched on only after all versions have been added.
@@ -924,10 +924,10 @@ namespace SeltaLia
         /// the user changing adapter.
         /// </summary>
         public event EventHandler InsufficientCapabilityDetected;
-        private void OnInsufficientCapabilityDetected()
+        private void OnInsufficientCapabilityDetected(Version existingVersion)
         {
             if (InsufficientCapabilityDetected != null)
-                InsufficientCapabilityDetected(this, EventArgs.Empty);
+                InsufficientCapabilityDetected(this, new ShaderCapabilityEventArgs(existingVersion));
         }
 
         /// <summary>
