@@ -17,7 +17,7 @@ namespace ApplicationFramework.Controls.LabelledControls.Tests
     /// </summary>
     public class LabelledControlsTests
     {
-        static T Part<T>(Control control, string name)
+        internal static T Part<T>(Control control, string name)
         {
             for (Type type = control.GetType(); ; type = type.BaseType)
             {

@@ -1,6 +1,4 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
@@ -9,6 +7,7 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Linq;
+using ApplicationFramework.Tests;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -88,8 +87,8 @@ namespace ObsaRo.Tests
             dup2(file, 1);
             try
             {
-                DialogAnswerer answerer = (DialogAnswerer)domain.CreateInstanceAndUnwrap(typeof(DialogAnswerer).Assembly.FullName, typeof(DialogAnswerer).FullName);
-                return answerer.Run(Path.Combine(OutputDir, "ObsaRo.exe"), culture, answers);
+                PatcherDomain patcherDomain = (PatcherDomain)domain.CreateInstanceAndUnwrap(typeof(PatcherDomain).Assembly.FullName, typeof(PatcherDomain).FullName);
+                return patcherDomain.Run(Path.Combine(OutputDir, "ObsaRo.exe"), culture, answers);
             }
             finally
             {
@@ -115,32 +114,13 @@ namespace ObsaRo.Tests
         }
     }
 
-    /// <summary>Lives in the run's AppDomain: answers Mono's MessageBoxForm while Main waits on it.</summary>
-    public sealed class DialogAnswerer : MarshalByRefObject
+    /// <summary>Lives in the run's AppDomain, where it runs ObsaRo's Main.</summary>
+    public sealed class PatcherDomain : MarshalByRefObject
     {
         public string[] Run(string exePath, string culture, DialogResult[] answers)
         {
             Thread.CurrentThread.CurrentCulture = new CultureInfo(culture);
-            List<string> dialogs = new List<string>();
-            List<Form> answered = new List<Form>();
-            FieldInfo messageField = typeof(MessageBox).GetNestedType("MessageBoxForm", BindingFlags.NonPublic)
-                                                       .GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-            timer.Interval = 50;
-            timer.Tick += delegate
-            {
-                foreach (Form form in new ArrayList(Application.OpenForms))
-                {
-                    if (form.GetType() != messageField.DeclaringType || answered.Contains(form))
-                        continue;
-                    answered.Add(form);
-                    dialogs.Add(form.Text + "|" + messageField.GetValue(form));
-                    form.DialogResult = dialogs.Count <= answers.Length ? answers[dialogs.Count - 1] : DialogResult.OK;
-                }
-            };
-            timer.Start();
-            AppDomain.CurrentDomain.ExecuteAssembly(exePath);
-            timer.Stop();
+            string[] dialogs = DialogAnswerer.Answer(delegate { AppDomain.CurrentDomain.ExecuteAssembly(exePath); }, answers);
             Console.Out.Flush();
             // Main holds its single-instance mutex for the life of the process, which here goes on
             // to the next run: let it go as the end of the process would. (When a test held it
@@ -152,7 +132,7 @@ namespace ObsaRo.Tests
                 running.ReleaseMutex();
                 running.Close();
             }
-            return dialogs.ToArray();
+            return dialogs;
         }
     }
 }

@@ -837,7 +837,21 @@ namespace SeltaLia
             // from the values loaded above. The cascade writes each selection back into
             // m_graphicsDeviceSettings, and it also resets AdapterOrdinal to the selected adapter,
             // so an ordinal with no matching adapter falls back to the current selection here.
+            // The cascade prefers A8R8G8B8 and D24S8 to the loaded formats, so those are chosen
+            // again once their lists are rebuilt.
+            Format loadedBackBufferFormat = m_graphicsDeviceSettings.presentParams.BackBufferFormat;
+            DepthFormat loadedDepthStencilFormat = m_graphicsDeviceSettings.presentParams.AutoDepthStencilFormat;
             DisplayAdapterComboBox_SelectedIndexChanged(m_displayAdapterComboBox, EventArgs.Empty);
+            if (m_backBufferFormatComboBox.Items.Contains(loadedBackBufferFormat))
+            {
+                m_backBufferFormatComboBox.SelectedItem = loadedBackBufferFormat;
+                BackBufferFormatComboBox_SelectedIndexChanged(m_backBufferFormatComboBox, EventArgs.Empty);
+            }
+            if (m_depthStencilFormatComboBox.Items.Contains(loadedDepthStencilFormat))
+            {
+                m_depthStencilFormatComboBox.SelectedItem = loadedDepthStencilFormat;
+                DepthStencilFormatComboBox_SelectedIndexChanged(m_depthStencilFormatComboBox, EventArgs.Empty);
+            }
 
             // Needs to be set after device enumeration
             int prefShaderVersion = 2;
