@@ -33,7 +33,10 @@ namespace ObsaRo.Tests
             File.Copy(Path.Combine(OutputDir, "ObsaRo.lang_raw"), Path.Combine(PatchDir, "ObsaRo.lang_raw"));
         }
 
-        /// <summary>Writes what the game's installer leaves under HKLM\SOFTWARE\DORBETOR\key.</summary>
+        /// <summary>
+        /// Writes what the game's installer leaves under HKLM\SOFTWARE\DORBETOR\key; installdir
+        /// ends with a backslash as a Windows installer's does.
+        /// </summary>
         public void Install(string key, string language, string sku, bool withInstallDir = true)
         {
             string keyDir = Path.Combine(Root, "registry", "LocalMachine", "software", "dorbetor", key.ToLowerInvariant());
@@ -41,7 +44,7 @@ namespace ObsaRo.Tests
             Directory.CreateDirectory(GameDir);
             File.WriteAllText(GameDir + key + ".exe", "game");
             new XElement("values", Value("language", language), Value("sku", sku),
-                         withInstallDir ? Value("installdir", GameDir) : null).Save(Path.Combine(keyDir, "values.xml"));
+                         withInstallDir ? Value("installdir", GameDir.TrimEnd('/') + "\\") : null).Save(Path.Combine(keyDir, "values.xml"));
         }
 
         static XElement Value(string name, string value)

@@ -164,12 +164,14 @@ namespace ObsaRo.Tests
                 patcher.AddFile("readme.txt", "first");
                 patcher.AddFile("data\\tracks\\forest.trk", "forest");
                 patcher.AddFile("SKU\\EFIGS\\data\\intro.txt", "efigs");
-                patcher.Manifest("EFIGS", "readme.txt", "data\\tracks\\forest.trk", "SKU\\EFIGS\\data\\intro.txt", "-old.txt", "");
+                patcher.AddFile("SKU\\EFIGS\\credits.txt", "credits");
+                patcher.Manifest("EFIGS", "readme.txt", "data\\tracks\\forest.trk", "SKU\\EFIGS\\data\\intro.txt", "SKU\\EFIGS\\credits.txt", "-old.txt", "");
 
                 patcher.Run("en-US");
                 Assert.False(File.Exists(patcher.GameDir + "old.txt"));
                 Assert.Equal("forest", File.ReadAllText(patcher.GameDir + "data/tracks/forest.trk"));
                 Assert.Equal("efigs", File.ReadAllText(patcher.GameDir + "data/intro.txt"));
+                Assert.Equal("credits", File.ReadAllText(patcher.GameDir + "credits.txt"));
                 Assert.True(IsReadOnly(patcher.GameDir + "readme.txt"));
 
                 patcher.AddFile("readme.txt", "second");

@@ -3,7 +3,8 @@
 # here, so this leaves what its installer would leave for ObsaRo to find: the values language, sku
 # and installdir under HKLM\SOFTWARE\DORBETOR\DORBETOR Rally (...\DORBETOR Rally Revo with
 # --revo), written into Mono's registry folder $MONO_REGISTRY_PATH, and the install folder holding
-# a placeholder for the game executable. Without INSTALLDIR no installdir value is written.
+# a placeholder for the game executable. Without INSTALLDIR no installdir value is written; with it,
+# installdir ends with a backslash as a Windows installer's does.
 # Usage: MONO_REGISTRY_PATH=DIR install-game.sh [--revo] LANGUAGE SKU [INSTALLDIR]
 set -e
 key="dorbetor rally"
@@ -29,9 +30,9 @@ mkdir -p "$dir"
     value sku "$2"
     if [ -n "$3" ]; then
         mkdir -p "$3"
-        installdir="$(cd "$3" && pwd)/"
-        echo "placeholder for the game executable" > "$installdir$exe"
-        value installdir "$installdir"
+        installdir="$(cd "$3" && pwd)"
+        echo "placeholder for the game executable" > "$installdir/$exe"
+        value installdir "$installdir\\"
     fi
     echo '</values>'
 } > "$dir/values.xml"
