@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
 
@@ -21,6 +22,11 @@ namespace ApplicationFramework.Tests
         {
             List<string> dialogs = new List<string>();
             List<Form> answered = new List<Form>();
+            // To centre a dialog, Mono walks down the windows under the pointer, and loops for ever
+            // when one goes away during the walk (as those of another test process do when it
+            // ends): the pointer waits in a corner that no window covers.
+            Rectangle screen = Screen.PrimaryScreen.Bounds;
+            Cursor.Position = new Point(screen.Right - 1, screen.Bottom - 1);
             using (Timer timer = new Timer())
             {
                 timer.Interval = 50;
