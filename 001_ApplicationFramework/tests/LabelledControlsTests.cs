@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
@@ -72,7 +73,7 @@ namespace ApplicationFramework.Controls.LabelledControls.Tests
             box.SelectedValueChanged += delegate { valueEvents++; };
 
             box.SelectedIndex = 0;
-            Assert.NotEqual(0, indexEvents);
+            Assert.Equal(1, indexEvents);
 
             indexEvents = valueEvents = 0;
             box.SelectedItem = "High";
@@ -82,6 +83,24 @@ namespace ApplicationFramework.Controls.LabelledControls.Tests
 
             box.SelectedItem = "High";
             Assert.Equal(1, valueEvents);
+        }
+
+        [Fact]
+        public void AComboBoxBoundByTextKeysIsChosenByValueAndStillReportsLaterChoices()
+        {
+            LabelledComboBox box = new LabelledComboBox();
+            box.BindingContext = new BindingContext();
+            box.SetDataBinding(new[] { new KeyValuePair<string, string>("low", "Low"), new KeyValuePair<string, string>("high", "High") }, "Value", "Key");
+            int valueEvents = 0;
+            box.SelectedValueChanged += delegate { valueEvents++; };
+
+            box.SelectedValue = "high";
+            Assert.Equal("High", box.SelectedText);
+            Assert.Equal(1, valueEvents);
+
+            Part<ComboBox>(box, "m_comboBox").SelectedIndex = 0;
+            Assert.Equal("low", box.SelectedValue);
+            Assert.Equal(2, valueEvents);
         }
 
         [Fact]

@@ -27,24 +27,24 @@ namespace ObsaRo.Tests
         /// <summary>What the program and the native stand-ins wrote to standard output in the last run.</summary>
         public string Output;
 
+        /// <summary>The patch folder holds no string table: ObsaRo reads it beside ObsaRo.exe.</summary>
         public Patcher()
         {
             Directory.CreateDirectory(PatchDir);
-            File.Copy(Path.Combine(OutputDir, "ObsaRo.lang_raw"), Path.Combine(PatchDir, "ObsaRo.lang_raw"));
         }
 
         /// <summary>
         /// Writes what the game's installer leaves under HKLM\SOFTWARE\DORBETOR\key; installdir
-        /// ends with a backslash as a Windows installer's does.
+        /// ends with a backslash as a Windows installer's does, unless separator says otherwise.
         /// </summary>
-        public void Install(string key, string language, string sku, bool withInstallDir = true)
+        public void Install(string key, string language, string sku, bool withInstallDir = true, string separator = "\\")
         {
             string keyDir = Path.Combine(Root, "registry", "LocalMachine", "software", "dorbetor", key.ToLowerInvariant());
             Directory.CreateDirectory(keyDir);
             Directory.CreateDirectory(GameDir);
             File.WriteAllText(GameDir + key + ".exe", "game");
             new XElement("values", Value("language", language), Value("sku", sku),
-                         withInstallDir ? Value("installdir", GameDir.TrimEnd('/') + "\\") : null).Save(Path.Combine(keyDir, "values.xml"));
+                         withInstallDir ? Value("installdir", GameDir.TrimEnd('/') + separator) : null).Save(Path.Combine(keyDir, "values.xml"));
         }
 
         static XElement Value(string name, string value)
@@ -80,6 +80,7 @@ namespace ObsaRo.Tests
         public string[] Run(string culture, params DialogResult[] answers)
         {
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
+            ProgramPath.Set(Path.Combine(OutputDir, "ObsaRo.exe"));
             Environment.CurrentDirectory = PatchDir;
             AppDomainSetup setup = new AppDomainSetup();
             setup.ApplicationBase = OutputDir;

@@ -107,7 +107,7 @@ namespace ObsaRo.Tests
         }
 
         [Fact]
-        public void AnUnknownLanguageIsReportedAndThePatchGoesOn()
+        public void AnUnknownLanguageIsReportedAndNothingIsPatched()
         {
             using (Patcher patcher = new Patcher())
             {
@@ -115,10 +115,9 @@ namespace ObsaRo.Tests
                 patcher.AddFile("a.txt", "new");
                 patcher.Manifest("EFIGS", "a.txt");
 
-                Assert.Equal(new[] { Dialog(Title("de"), "de", "RUN_INSTALLER"), Dialog(Title("de"), "de", "NO_INSTALLATION"),
-                                     Dialog(Title("de"), "de", "INSTALL_COMPLETE") },
+                Assert.Equal(new[] { Dialog(Title("de"), "de", "RUN_INSTALLER"), Dialog(Title("de"), "de", "NO_INSTALLATION") },
                              patcher.Run("de-DE"));
-                Assert.Equal("new", File.ReadAllText(patcher.GameDir + "a.txt"));
+                Assert.False(File.Exists(patcher.GameDir + "a.txt"));
             }
         }
 
@@ -142,14 +141,13 @@ namespace ObsaRo.Tests
         }
 
         [Fact]
-        public void AnUnknownSkuFindsNoManifest()
+        public void AnUnknownSkuIsReportedAndNothingIsPatched()
         {
             using (Patcher patcher = new Patcher())
             {
                 patcher.Install("DORBETOR Rally", "English", "Mars");
 
-                Assert.Equal(new[] { Dialog(Title("en"), "en", "RUN_INSTALLER"), Dialog(Title("en"), "en", "NO_INSTALLATION"),
-                                     Dialog(Title("en"), "en", "PATCH_INVALID"), Dialog(Title("en"), "en", "COPY_FAILED") },
+                Assert.Equal(new[] { Dialog(Title("en"), "en", "RUN_INSTALLER"), Dialog(Title("en"), "en", "NO_INSTALLATION") },
                              patcher.Run("en-US"));
             }
         }
@@ -178,6 +176,26 @@ namespace ObsaRo.Tests
                 Assert.Equal(Dialog(Title("en"), "en", "INSTALL_COMPLETE"), patcher.Run("en-US")[1]);
                 Assert.Equal("second", File.ReadAllText(patcher.GameDir + "readme.txt"));
                 Assert.True(IsReadOnly(patcher.GameDir + "readme.txt"));
+
+                patcher.Manifest("EFIGS", "-readme.txt");
+                Assert.Equal(Dialog(Title("en"), "en", "INSTALL_COMPLETE"), patcher.Run("en-US")[1]);
+                Assert.False(File.Exists(patcher.GameDir + "readme.txt"));
+            }
+        }
+
+        [Fact]
+        public void AManifestWithWindowsLineEndingsPatchesInsideAnInstallDirWithoutTrailingSeparator()
+        {
+            using (Patcher patcher = new Patcher())
+            {
+                patcher.Install("DORBETOR Rally", "English", "Europe", true, "");
+                patcher.AddFile("readme.txt", "new");
+                patcher.AddFile("data\\intro.txt", "intro");
+                File.WriteAllText(Path.Combine(patcher.PatchDir, "Manifest.EFIGS.txt"), "readme.txt\r\ndata\\intro.txt\r\n");
+
+                Assert.Equal(Dialog(Title("en"), "en", "INSTALL_COMPLETE"), patcher.Run("en-US")[1]);
+                Assert.Equal("new", File.ReadAllText(patcher.GameDir + "readme.txt"));
+                Assert.Equal("intro", File.ReadAllText(patcher.GameDir + "data/intro.txt"));
             }
         }
 

@@ -205,6 +205,7 @@ namespace ObsaRo
             {
                 Console.WriteLine("FAIL : Couldn't locate the language reg key");
                 MessageBox.Show(Helpers.RemapStrings.Instance.RemapString("NO_INSTALLATION"), g_sAppTitle, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                g_bExit = true;
             }
 
             return !g_bExit;
@@ -212,7 +213,7 @@ namespace ObsaRo
 
         /// <summary>
         /// Maps the registry "sku" value to an edition. An empty or unknown value leaves g_eSKU at
-        /// Invalid.
+        /// Invalid and stops the patch.
         /// </summary>
         private static bool DetermineSKU()
         {
@@ -232,6 +233,7 @@ namespace ObsaRo
                     Console.WriteLine("FAIL : Couldn't locate the sku reg key");
                     MessageBox.Show(Helpers.RemapStrings.Instance.RemapString("NO_INSTALLATION"), g_sAppTitle, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     g_eSKU = eSKU.Invalid;
+                    g_bExit = true;
                 }
                 break;
             }
@@ -250,10 +252,15 @@ namespace ObsaRo
                 if (reader != null)
                 {
                     string manifestData = reader.ReadToEnd();
-                    g_sFileManifest = manifestData.Split('\n');
+                    reader.Close();
+                    g_sFileManifest = manifestData.Split('\r', '\n');
                     string installPath = g_registryManager.LoadRawKey<string>("installdir", "");
                     if (installPath.Length > 0)
                     {
+                        if (!installPath.EndsWith("\\"))
+                        {
+                            installPath += "\\";
+                        }
                         try
                         {
                             string dstFile;
@@ -262,8 +269,8 @@ namespace ObsaRo
                                 // Three line forms: "SKU\<edition>\path" copies an
                                 // edition-specific file to path, "-path" deletes path, and
                                 // anything else copies to the same relative path. The target is
-                                // built by plain concatenation, so installdir must end with a
-                                // separator or the entry must start with one.
+                                // built by plain concatenation onto installdir, which ends with a
+                                // separator by now.
                                 string skuString = "SKU\\" + g_eSKU.ToString() + "\\";
                                 if (g_sFileManifest[i].StartsWith(skuString))
                                 {
@@ -300,6 +307,11 @@ namespace ObsaRo
                                 {
                                     if (g_sFileManifest[i].StartsWith("-"))
                                     {
+                                        if (File.Exists(dstFile))
+                                        {
+                                            // A read-only file can't be deleted.
+                                            File.SetAttributes(dstFile, FileAttributes.Normal);
+                                        }
                                         File.Delete(dstFile);
                                     }
                                     else

@@ -30,8 +30,14 @@ namespace ApplicationFramework.Helpers
 
             if ( OpenRegistryKey() == true )
             {
-                value = (T)m_key.GetValue( keyName, defaultValue );
-                CloseRegistryKey();
+                try
+                {
+                    value = (T)m_key.GetValue( keyName, defaultValue );
+                }
+                finally
+                {
+                    CloseRegistryKey();
+                }
             }
 
             return value;

@@ -129,7 +129,7 @@ namespace ApplicationFramework.Controls.LabelledControls
 					m_isSettingValue = true;
 					m_comboBox.SelectedValue = value;
 
-					if ( Convert.ToInt32( value ) == -1 )
+					if ( m_comboBox.SelectedIndex == -1 )
 					{
 						m_comboBox.SelectedValue = value;
 					}
@@ -158,7 +158,9 @@ namespace ApplicationFramework.Controls.LabelledControls
 			{
 				if ( value != m_comboBox.SelectedIndex )
 				{
+					m_isSettingValue = true;
 					m_comboBox.SelectedIndex = value;
+					m_isSettingValue = false;
 
 					OnSelectedIndexChanged( EventArgs.Empty );
 				}
