@@ -57,6 +57,22 @@ namespace SeltaLia.Tests
         }
 
         [Fact]
+        public void WithoutSoundDevicesOkSavesTheRestAndKeepsTheSavedDevice()
+        {
+            XElement hardware = Options.DefaultHardware();
+            hardware.Elements("soundDevice").Remove();
+            string iniPath = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllText(iniPath, "[Audio]\nDriverGUID=3f5d2b1c-8a4e-4c6f-9b2d-7e1a0c9f4d21\n");
+            using (Options options = new Options(hardware, iniPath))
+            {
+                options.Slide("m_audioQualityTrackBar", 1);
+                options.Ok();
+                Assert.Equal("3f5d2b1c-8a4e-4c6f-9b2d-7e1a0c9f4d21", options.Section("Audio")["DriverGUID"]);
+                Assert.Equal("1", options.Section("Audio")["Quality"]);
+            }
+        }
+
+        [Fact]
         public void DeviceQualityAndMixingAreSavedAndLoaded()
         {
             using (Options saved = new Options(Options.DefaultHardware()))

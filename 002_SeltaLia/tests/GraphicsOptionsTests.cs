@@ -27,7 +27,7 @@ namespace SeltaLia.Tests
                 Assert.Empty(options.Dialogs);
                 Assert.Equal(new[] { "NVIDIA GeForce 8800 GT" }, options.Items("m_displayAdapterComboBox"));
                 Assert.Equal(new[] { "Hardware" }, options.Items("m_renderDeviceComboBox"));
-                Assert.Equal(new[] { "X8R8G8B8" }, options.Items("m_adapterFormatComboBox"));
+                Assert.Equal(new[] { "X8R8G8B8", "R5G6B5" }, options.Items("m_adapterFormatComboBox"));
                 Assert.Equal(new[] { "640 x 480", "800 x 600", "1024 x 768", "1280 x 1024" }, options.Items("m_resolutionComboBox"));
                 Assert.Equal("640 x 480", options.Selected("m_resolutionComboBox"));
                 Assert.Equal(new[] { "60 Hz", "75 Hz" }, options.Items("m_refreshRateComboBox"));
@@ -119,11 +119,12 @@ namespace SeltaLia.Tests
                 options.Check("m_runWindowedCheckBox", true);
                 Assert.Equal(new[] { "1280 x 1024" }, options.Items("m_resolutionComboBox"));
                 Assert.Equal("1280 x 1024", options.Selected("m_resolutionComboBox"));
-                Assert.Equal("X8R8G8B8", options.Selected("m_adapterFormatComboBox"));
+                Assert.Equal(new[] { "X8R8G8B8" }, options.Items("m_adapterFormatComboBox"));
                 Assert.False(options.Part<LabelledComboBox>("m_resolutionComboBox").Enabled);
                 Assert.False(options.Part<LabelledComboBox>("m_adapterFormatComboBox").Enabled);
 
                 options.Check("m_runWindowedCheckBox", false);
+                Assert.Equal(new[] { "X8R8G8B8", "R5G6B5" }, options.Items("m_adapterFormatComboBox"));
                 Assert.Equal(new[] { "640 x 480", "800 x 600", "1024 x 768", "1280 x 1024" }, options.Items("m_resolutionComboBox"));
                 Assert.True(options.Part<LabelledComboBox>("m_resolutionComboBox").Enabled);
                 Assert.True(options.Part<LabelledComboBox>("m_adapterFormatComboBox").Enabled);

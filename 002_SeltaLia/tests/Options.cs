@@ -24,8 +24,10 @@ namespace SeltaLia.Tests
     {
         static Options()
         {
-            // As a program starts: the pages read their string table from the working directory.
-            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            // As the example starts from another folder: the pages read their string table beside
+            // the program.
+            ProgramPath.Set(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SeltaLiaExample.exe"));
+            Environment.CurrentDirectory = Path.GetTempPath();
             RuntimeHelper.InitialiseRuntime(false);
         }
 

@@ -68,10 +68,11 @@ namespace SeltaLia.Tests
         public void MissingOrUnreadableKeysKeepTheCurrentChoices()
         {
             string iniPath = Path.GetTempFileName();
-            File.WriteAllText(iniPath, "[Graphics]\nRenderDevice=Warp\nAdapterFormat=Purple\nHorizontalResolution=wide\nVerticalResolution=tall\n" +
+            File.WriteAllText(iniPath, "[Graphics]\nAdapterOrdinal=1\nRenderDevice=Warp\nAdapterFormat=Purple\nHorizontalResolution=wide\nVerticalResolution=tall\n" +
                                        "ShadowQuality=lots\nGraphicQuality=3\n[Audio]\nQuality=loud\n");
             using (Options options = new Options(Options.DefaultHardware(), iniPath))
             {
+                Assert.Equal("NVIDIA GeForce 8800 GT", options.Selected("m_displayAdapterComboBox"));
                 Assert.Equal("Hardware", options.Selected("m_renderDeviceComboBox"));
                 Assert.Equal("X8R8G8B8", options.Selected("m_adapterFormatComboBox"));
                 Assert.Equal("640 x 480", options.Selected("m_resolutionComboBox"));

@@ -38,7 +38,7 @@ namespace Microsoft.DirectX.DirectSound
     public static class DSoundHelper
     {
         /// <summary>The GUID of the sound device the description marks as the default one.</summary>
-        public static Guid DefaultCaptureDevice
+        public static Guid DefaultPlaybackDevice
         {
             get
             {
@@ -49,9 +49,9 @@ namespace Microsoft.DirectX.DirectSound
     }
 
     /// <summary>An opened sound device: opening fails unless the description says the device opens.</summary>
-    public class Device
+    public class Device : IDisposable
     {
-        public Device() : this(DSoundHelper.DefaultCaptureDevice)
+        public Device() : this(DSoundHelper.DefaultPlaybackDevice)
         {
         }
 
@@ -60,6 +60,11 @@ namespace Microsoft.DirectX.DirectSound
             XElement device = StandInHardware.Read().Elements("soundDevice").FirstOrDefault(d => new Guid((string)d.Attribute("guid")) == driverGuid);
             if (device == null || !(bool)device.Attribute("opens"))
                 throw new InvalidOperationException("The sound device " + driverGuid + " does not open.");
+        }
+
+        /// <summary>Closes the device; the stand-in holds nothing open.</summary>
+        public void Dispose()
+        {
         }
     }
 }

@@ -32,7 +32,7 @@ namespace SeltaLia
             /// </value>
             public bool IsDefaultDevice
             {
-                get { return DeviceInformation.DriverGuid == DSoundHelper.DefaultCaptureDevice; }
+                get { return DeviceInformation.DriverGuid == DSoundHelper.DefaultPlaybackDevice; }
             }
 
             /// <summary>
@@ -159,10 +159,14 @@ namespace SeltaLia
         /// <param name="iniFile">The ini file.</param>
         public void SaveSettingsToIni( IniFile iniFile )
         {
-            // Record audio output device GUID to the ini file.
-            AudioDeviceDescription audioDeviceDescription = (AudioDeviceDescription)m_audioDeviceComboBox.SelectedItem;
-            // The GUID is stored as text so loading can match it by string comparison.
-            iniFile.WriteValue( c_audioSectionName, c_audioDriverGuidKeyName, audioDeviceDescription.DeviceInformation.DriverGuid.ToString() );
+            // Record audio output device GUID to the ini file. With no devices listed the key
+            // is left as it is.
+            if ( m_audioDeviceComboBox.SelectedItem != null )
+            {
+                AudioDeviceDescription audioDeviceDescription = (AudioDeviceDescription)m_audioDeviceComboBox.SelectedItem;
+                // The GUID is stored as text so loading can match it by string comparison.
+                iniFile.WriteValue( c_audioSectionName, c_audioDriverGuidKeyName, audioDeviceDescription.DeviceInformation.DriverGuid.ToString() );
+            }
             iniFile.WriteValue( c_audioSectionName, c_audioQualityKeyName, m_audioQualityTrackBar.Value );
             // Software mixing is written as 1 and hardware as 0, the only values loading expects.
             iniFile.WriteValue( c_audioSectionName, c_audioSoftwareEmulationKeyName, m_softwareRadioButton.Checked ? 1 : 0 );
@@ -175,11 +179,11 @@ namespace SeltaLia
         public void LoadSettingsFromIni( IniFile iniFile )
         {
             // Read audio output device GUID from the ini file.
-            AudioDeviceDescription audioDeviceDescription = (AudioDeviceDescription)m_audioDeviceComboBox.SelectedItem;
+            AudioDeviceDescription audioDeviceDescription = m_audioDeviceComboBox.SelectedItem == null ? new AudioDeviceDescription() : (AudioDeviceDescription)m_audioDeviceComboBox.SelectedItem;
             // A missing key falls back to the current selection's GUID, so the selection stays as
             // it is. Matching below compares Guid.ToString() text, so a stored GUID in another
-            // letter case or format matches nothing and also leaves the selection unchanged. The
-            // cast needs a selected item; with no devices listed it fails.
+            // letter case or format matches nothing and also leaves the selection unchanged. With
+            // no devices listed there is nothing to match.
             string audioDriverGUIDString = iniFile.GetString( c_audioSectionName, c_audioDriverGuidKeyName, audioDeviceDescription.DeviceInformation.DriverGuid.ToString() );
 
             foreach ( AudioDeviceDescription audioDeviceDescription2 in m_audioDeviceList )
@@ -258,6 +262,7 @@ namespace SeltaLia
                     if ( capture != null )
                     {
                         m_audioDeviceConnectionLabel.LabelText = RemapStrings.Instance.RemapString( "AUDIOOUTPUTDEVICECONNECTED" );
+                        capture.Dispose();
                     }
                 }
                 catch ( Exception )

@@ -720,6 +720,9 @@ namespace SeltaLia
                     break;
                 }
             }
+            // An ordinal with no adapter on this machine falls back to the current adapter.
+            if (GetCurrentAdapterInfo() == null)
+                m_graphicsDeviceSettings.AdapterOrdinal = enumAdapterInfo.AdapterOrdinal;
 
             EnumDeviceInformation deviceInfo = GetCurrentDeviceInfo();
             string typeString = iniFile.GetString(c_graphicsSectionName, c_renderDeviceKeyName, deviceInfo.DeviceType.ToString());
@@ -1136,7 +1139,7 @@ namespace SeltaLia
 
             // Adapter format
             m_adapterFormatComboBox.Items.Clear();
-            if (windowed == false)
+            if (windowed)
             {
                 if (m_adapterFormatComboBox.Items.Contains(m_graphicsDeviceSettings.AdapterFormat) == false)
                     m_adapterFormatComboBox.Items.Add(m_graphicsDeviceSettings.AdapterFormat);
@@ -1337,9 +1340,9 @@ namespace SeltaLia
             }
 
             // Extended options are offered only when the adapter's vendor ID equals the option's
-            // VendorID and the device reports a quality value for that sample type at least as
-            // large as the option needs. For example, "8X CSAA" needs FourSamples at quality 2, so
-            // a stored quality of 3 for four samples qualifies.
+            // VendorID and the device reports more quality levels for that sample type than the
+            // quality the option needs. For example, "8X CSAA" needs FourSamples at quality 2, so
+            // 3 quality levels (0 to 2) for four samples qualify.
             foreach (AntiAliasingOption extendedOption in s_antiAliasingOptions)
             {
                 int maxAvailableQuality = 0;
@@ -1351,7 +1354,7 @@ namespace SeltaLia
                         maxAvailableQuality = (int)enumDeviceSettingsCombo.multiSampleQualityList[sampleQuality];
                         bool vendorIsValid = extendedOption.VendorID == adapterInformation.AdapterInformation.VendorId;
 
-                        if (maxAvailableQuality >= extendedOption.MultiSampleQuality
+                        if (maxAvailableQuality > extendedOption.MultiSampleQuality
                             && vendorIsValid)
                         {
                             // remove any conflicting itemes
@@ -1938,6 +1941,7 @@ namespace SeltaLia
             {
                 MessageBox.Show(this, RemapStrings.Instance.RemapString("FAILEDTOFINDVALIDDEVICESETTINGS") + "\n" + e.Message, RemapStrings.Instance.RemapString("ERROR"), MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Application.Exit();
+                return;
             }
 
             // The caps and flags come from the device type that was found, before the type is set
@@ -2090,7 +2094,7 @@ namespace SeltaLia
                 // aims for 640 x 480 and full screen aims for the desktop size.
                 if (matchOptions.Resolution == MatchType.ClosestToInput
                     && settings.presentParams.BackBufferWidth != 0
-                    && settings.presentParams.BackBufferWidth != 0)
+                    && settings.presentParams.BackBufferHeight != 0)
                 {
                     preferedResolution.Width = settings.presentParams.BackBufferWidth;
                     preferedResolution.Height = settings.presentParams.BackBufferHeight;
@@ -2139,17 +2143,17 @@ namespace SeltaLia
                 multiSampleType = MultiSampleType.None;
                 multiSampleQuality = 0;
             }
-            else if (matchOptions.BackBufferCount == MatchType.PreserveInput)
+            else if (matchOptions.MultiSample == MatchType.PreserveInput)
             {
                 multiSampleType = settings.presentParams.MultiSample;
                 multiSampleQuality = (uint)settings.presentParams.MultiSampleQuality;
             }
-            else if (matchOptions.BackBufferCount == MatchType.IgnoreInput)
+            else if (matchOptions.MultiSample == MatchType.IgnoreInput)
             {
                 multiSampleType = MultiSampleType.None;
                 multiSampleQuality = 0;
             }
-            else if (matchOptions.BackBufferCount == MatchType.ClosestToInput)
+            else if (matchOptions.MultiSample == MatchType.ClosestToInput)
             {
                 multiSampleType = MultiSampleType.None;
                 multiSampleQuality = 0;

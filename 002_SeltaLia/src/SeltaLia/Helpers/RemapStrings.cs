@@ -76,7 +76,7 @@ namespace SeltaLia.Helpers
             // With no resolver, external DTDs and entities are not fetched while loading.
             doc.XmlResolver = null;
             string exePath = Path.GetDirectoryName(Application.ExecutablePath);
-            string strDataPath = string.Format("SeltaLia.lang_raw", exePath);
+            string strDataPath = Path.Combine(exePath, "SeltaLia.lang_raw");
 
             // Any load or format error is swallowed. The table then holds only what was read so
             // far, and missing lookups return the UNTRANSLATED form.

@@ -100,10 +100,10 @@ namespace ApplicationFramework.Controls.LabelledControls
 				{
 					m_isSettingValue = true;
 					m_comboBox.SelectedValue = value;
-					if ( Convert.ToInt32( value ) == -1 )
+					if ( m_comboBox.SelectedIndex == -1 )
 					{
-						// The value seems to be set to -1 sometimes when the SelectedValue
-						// is set.  So restore with another attempt.
+						// The selection seems to fall back to -1 sometimes when the
+						// SelectedValue is set.  So restore with another attempt.
 
 						m_comboBox.SelectedValue = value;
 					}
@@ -130,7 +130,9 @@ namespace ApplicationFramework.Controls.LabelledControls
 			{
 				if ( value != m_comboBox.SelectedIndex )
 				{
+					m_isSettingValue = true;
 					m_comboBox.SelectedIndex = value;
+					m_isSettingValue = false;
 					OnSelectedIndexChanged( EventArgs.Empty );
 				}
 			}
