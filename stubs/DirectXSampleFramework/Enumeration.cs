@@ -65,12 +65,6 @@ namespace Microsoft.Samples.DirectX.UtilityToolkit
 
         /// <summary>Every adapter, at the index of its ordinal.</summary>
         public static ArrayList AdapterInformationList { get { return s_adapterInformationList; } }
-        /// <summary>Software vertex processing needs nothing of the hardware.</summary>
-        public static bool IsSoftwareVertexProcessingPossible { get { return true; } }
-        public static bool IsHardwareVertexProcessingPossible { get; private set; }
-        public static bool IsPureHardwareVertexProcessingPossible { get; private set; }
-        /// <summary>Mixed vertex processing needs what hardware vertex processing needs.</summary>
-        public static bool IsMixedVertexProcessingPossible { get { return IsHardwareVertexProcessingPossible; } }
 
         /// <summary>
         /// Enumerates afresh what the adapters offer: per adapter and device type, one combo per
@@ -80,7 +74,6 @@ namespace Microsoft.Samples.DirectX.UtilityToolkit
         public static void Enumerate(Predicate<Caps> isDeviceAcceptable)
         {
             s_adapterInformationList.Clear();
-            IsHardwareVertexProcessingPossible = IsPureHardwareVertexProcessingPossible = false;
 
             foreach (AdapterInformation adapter in Manager.Adapters)
             {
@@ -108,8 +101,6 @@ namespace Microsoft.Samples.DirectX.UtilityToolkit
                     deviceInfo.Caps = Manager.GetDeviceCaps(adapter.Adapter, deviceType);
                     if (isDeviceAcceptable != null && !isDeviceAcceptable(deviceInfo.Caps))
                         continue;
-                    IsHardwareVertexProcessingPossible |= deviceInfo.Caps.DeviceCaps.SupportsHardwareTransformAndLight;
-                    IsPureHardwareVertexProcessingPossible |= deviceInfo.Caps.DeviceCaps.SupportsHardwareTransformAndLight && deviceInfo.Caps.DeviceCaps.SupportsPureDevice;
                     adapterInfo.deviceInfoList.Add(deviceInfo);
 
                     foreach (Format adapterFormat in adapterFormats)

@@ -1201,10 +1201,6 @@ namespace SeltaLia
             EnumDeviceInformation enumDeviceInfo = GetCurrentDeviceInfo();
             Format adapterFormat = m_graphicsDeviceSettings.AdapterFormat;
             Format backBufferFormat = m_graphicsDeviceSettings.presentParams.BackBufferFormat;
-            bool swVP = Enumeration.IsSoftwareVertexProcessingPossible;
-            bool hwVP = Enumeration.IsHardwareVertexProcessingPossible;
-            bool purehwVP = Enumeration.IsPureHardwareVertexProcessingPossible;
-            bool mixedVP = Enumeration.IsMixedVertexProcessingPossible;
 
             foreach (EnumDeviceSettingsCombo deviceCombo in enumDeviceInfo.deviceSettingsList)
             {
