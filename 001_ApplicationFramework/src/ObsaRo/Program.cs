@@ -106,7 +106,7 @@ namespace ObsaRo
                     }
                 }
 
-                g_sAppTitle += " v" + Application.ProductVersion.ToString().Replace(", ", ".");
+                g_sAppTitle += " v" + Application.ProductVersion.Replace(", ", ".");
                 g_sAppTitle += " - " + Application.CompanyName;
 
                 // Nothing is patched unless the user answers OK and no installation failure set

@@ -1965,7 +1965,7 @@ namespace SeltaLia
 
             if (caps.DeviceCaps.SupportsPureDevice)
             {
-                if (((int)settings.BehaviorFlags & (int)CreateFlags.HardwareVertexProcessing) != 0)
+                if ((settings.BehaviorFlags & CreateFlags.HardwareVertexProcessing) != 0)
                     settings.BehaviorFlags |= CreateFlags.PureDevice;
             }
         }
@@ -2054,8 +2054,8 @@ namespace SeltaLia
                 // if HWTnL is not available, it is not an option
                 if (deviceCaps.SupportsHardwareTransformAndLight == false)
                 {
-                    if (((int)behaviorFlags & (int)CreateFlags.HardwareVertexProcessing) != 0 ||
-                        ((int)behaviorFlags & (int)CreateFlags.MixedVertexProcessing) != 0)
+                    if ((behaviorFlags & CreateFlags.HardwareVertexProcessing) != 0 ||
+                        (behaviorFlags & CreateFlags.MixedVertexProcessing) != 0)
                     {
                         behaviorFlags &= ~CreateFlags.HardwareVertexProcessing;
                         behaviorFlags &= ~CreateFlags.MixedVertexProcessing;
@@ -2064,9 +2064,9 @@ namespace SeltaLia
                 }
 
                 // Make sure it moves to a valid setting if one not set
-                if (((int)behaviorFlags & (int)CreateFlags.HardwareVertexProcessing) == 0 &&
-                    ((int)behaviorFlags & (int)CreateFlags.MixedVertexProcessing) == 0 &&
-                    ((int)behaviorFlags & (int)CreateFlags.SoftwareVertexProcessing) == 0)
+                if ((behaviorFlags & CreateFlags.HardwareVertexProcessing) == 0 &&
+                    (behaviorFlags & CreateFlags.MixedVertexProcessing) == 0 &&
+                    (behaviorFlags & CreateFlags.SoftwareVertexProcessing) == 0)
                 {
                     if (deviceCombo.deviceInformation.Caps.DeviceCaps.SupportsHardwareTransformAndLight == true)
                         behaviorFlags |= CreateFlags.HardwareVertexProcessing;
@@ -2442,7 +2442,7 @@ namespace SeltaLia
                 }
 
                 if (resolution.Width > screen.WorkingArea.Width)
-                    resolution.Width = ((Rectangle)screen.WorkingArea).Width;
+                    resolution.Width = screen.WorkingArea.Width;
                 if (resolution.Height > screen.WorkingArea.Height)
                     resolution.Height = screen.WorkingArea.Height;
             }
@@ -2529,8 +2529,8 @@ namespace SeltaLia
             }
 
             // Vertex processing
-            if (((int)settings.BehaviorFlags & (int)CreateFlags.HardwareVertexProcessing) != 0 ||
-                ((int)settings.BehaviorFlags & (int)CreateFlags.MixedVertexProcessing) != 0)
+            if ((settings.BehaviorFlags & CreateFlags.HardwareVertexProcessing) != 0 ||
+                (settings.BehaviorFlags & CreateFlags.MixedVertexProcessing) != 0)
             {
                 DeviceCaps deviceCaps = deviceCombo.deviceInformation.Caps.DeviceCaps;
                 if (deviceCaps.SupportsHardwareTransformAndLight)
@@ -2636,7 +2636,7 @@ namespace SeltaLia
                 return false;
             // Only a request for hardware vertex processing is checked. Software and mixed
             // requests always pass this step.
-            if (match.VertexProcessing == MatchType.PreserveInput && ((int)settings.BehaviorFlags & (int)CreateFlags.HardwareVertexProcessing) != 0)
+            if (match.VertexProcessing == MatchType.PreserveInput && (settings.BehaviorFlags & CreateFlags.HardwareVertexProcessing) != 0)
             {
                 if (deviceCombo.deviceInformation.Caps.DeviceCaps.SupportsHardwareTransformAndLight == false)
                     return false;

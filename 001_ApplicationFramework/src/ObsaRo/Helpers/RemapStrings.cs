@@ -142,7 +142,7 @@ namespace ObsaRo.Helpers
             {
                 foreach (Control subControl in control as Control.ControlCollection)
                 {
-                    RemapObject((object)subControl);
+                    RemapObject(subControl);
                 }
             }
             else if (control is TabControl)
@@ -175,7 +175,7 @@ namespace ObsaRo.Helpers
                 {
                     // Items that are not controls, such as plain strings, match no branch and stay
                     // unchanged.
-                    RemapObject((object)item);
+                    RemapObject(item);
                 }
             }
             else if (control is LabelledComboBox)
@@ -185,7 +185,7 @@ namespace ObsaRo.Helpers
                 comboBox.ToolTip = RemapString(comboBox.ToolTip);
                 foreach (object item in comboBox.Items)
                 {
-                    RemapObject((object)item);
+                    RemapObject(item);
                 }
             }
             else if (control is LabelledTrackBar)
