@@ -134,10 +134,10 @@ namespace ObsaRo
                                     string gameExe = (g_eSKU == eSKU.Revo) ? "DORBETOR Rally Revo.exe" : "DORBETOR Rally.exe";
                                     installPath += "\\";
                                     installPath += gameExe;
-                                    System.Guid earlyGuid;
-                                    if (RetrieveGUIDForApplication(installPath, out earlyGuid) == Success)
+                                    System.Guid instanceGuid;
+                                    if (RetrieveGUIDForApplication(installPath, out instanceGuid) == Success)
                                     {
-                                        UpdateIExploreInstance(earlyGuid);
+                                        UpdateIExploreInstance(instanceGuid);
                                     }
                                 }
 

@@ -186,12 +186,12 @@ namespace SeltaLia
             // no devices listed there is nothing to match.
             string audioDriverGUIDString = iniFile.GetString( c_audioSectionName, c_audioDriverGuidKeyName, audioDeviceDescription.DeviceInformation.DriverGuid.ToString() );
 
-            foreach ( AudioDeviceDescription audioDeviceDescription2 in m_audioDeviceList )
+            foreach ( AudioDeviceDescription listedDeviceDescription in m_audioDeviceList )
             {
-                if ( audioDeviceDescription2.DeviceInformation.DriverGuid.ToString() == audioDriverGUIDString )
+                if ( listedDeviceDescription.DeviceInformation.DriverGuid.ToString() == audioDriverGUIDString )
                 {
                     // If a device with the matching GUID exists, set it as the selected device.
-                    m_audioDeviceComboBox.SelectedItem = audioDeviceDescription2;
+                    m_audioDeviceComboBox.SelectedItem = listedDeviceDescription;
                     // Only the first device with a matching GUID is selected.
                     break;
                 }
@@ -244,7 +244,7 @@ namespace SeltaLia
             if ( m_audioDeviceComboBox.SelectedItem != null )
             {
                 AudioDeviceDescription audioDeviceDescription = (AudioDeviceDescription)m_audioDeviceComboBox.SelectedItem;
-                Device capture = null;
+                Device device = null;
 
                 try
                 {
@@ -252,17 +252,17 @@ namespace SeltaLia
                     // which uses the default device.
                     if ( Guid.Empty != audioDeviceDescription.DeviceInformation.DriverGuid )
                     {
-                        capture = new Device( audioDeviceDescription.DeviceInformation.DriverGuid );
+                        device = new Device( audioDeviceDescription.DeviceInformation.DriverGuid );
                     }
                     else
                     {
-                        capture = new Device();
+                        device = new Device();
                     }
 
-                    if ( capture != null )
+                    if ( device != null )
                     {
                         m_audioDeviceConnectionLabel.LabelText = RemapStrings.Instance.RemapString( "AUDIOOUTPUTDEVICECONNECTED" );
-                        capture.Dispose();
+                        device.Dispose();
                     }
                 }
                 catch ( Exception )

@@ -1408,14 +1408,14 @@ namespace SeltaLia
             }
 
             EnumDeviceSettingsCombo enumDeviceSettingsCombo = GetCurrentDeviceSettingsCombo();
-            int qualityMaxLevelMinusOne = 0;
+            int qualityLevelCount = 0;
 
             for (int i = 0; i < enumDeviceSettingsCombo.multiSampleTypeList.Count; i++)
             {
                 MultiSampleType type = (MultiSampleType)enumDeviceSettingsCombo.multiSampleTypeList[i];
                 if (type == selectedMultiSampleType)
                 {
-                    qualityMaxLevelMinusOne = (int)enumDeviceSettingsCombo.multiSampleQualityList[i];
+                    qualityLevelCount = (int)enumDeviceSettingsCombo.multiSampleQualityList[i];
                 }
             }
 
@@ -1423,7 +1423,7 @@ namespace SeltaLia
             // Offers quality levels from 0 up to the stored value minus one. A stored 3 gives 0, 1
             // and 2. If the selected type is not in the combo's list the value stays 0 and the
             // list is left empty, so the quality already in m_graphicsDeviceSettings is kept.
-            for (int qualityLevel = 0; qualityLevel < qualityMaxLevelMinusOne; qualityLevel++)
+            for (int qualityLevel = 0; qualityLevel < qualityLevelCount; qualityLevel++)
             {
                 if (m_multisampleQualityComboBox.Items.Contains(qualityLevel) == false)
                     m_multisampleQualityComboBox.Items.Add(qualityLevel);
@@ -2192,7 +2192,7 @@ namespace SeltaLia
             // Depth stencil
             int[] depthStencilRank = new int[deviceCombo.depthStencilFormatList.Count];
 
-            uint adapterDesktopBitDepth = ManagedUtility.GetColorChannelBits(deviceCombo.BackBufferFormat);
+            uint backBufferBitDepth = ManagedUtility.GetColorChannelBits(deviceCombo.BackBufferFormat);
             uint prefDepthStencilBits = ManagedUtility.GetDepthBits(settings.presentParams.AutoDepthStencilFormat);
 
             for (int i = 0; i < deviceCombo.depthStencilFormatList.Count; i++)
@@ -2213,7 +2213,7 @@ namespace SeltaLia
                     // With depth ignored, the target depth is four times the back buffer's bits
                     // per channel. At 8 bits the target is 32, so D32 ranks 0, D24 formats rank 8
                     // and D16 ranks 16, before the stencil term is added.
-                    rank = Math.Abs((int)depthBits - (int)(adapterDesktopBitDepth * 4));
+                    rank = Math.Abs((int)depthBits - (int)(backBufferBitDepth * 4));
                 }
                 else
                 {

@@ -37,7 +37,7 @@ namespace SeltaLia.LabelledControls
 		string[] m_descriptionLabels;
 		string m_toolTipText;
 
-		event EventHandler valueChanged;
+		event EventHandler trackBarScroll;
 
 		void InitializeComponent()
 		{
@@ -171,9 +171,9 @@ namespace SeltaLia.LabelledControls
 		private void TrackBar_Scroll(object sender, EventArgs e)
 		{
 			UpdateDescriptionText();
-			if ( valueChanged != null )
+			if ( trackBarScroll != null )
 			{
-				valueChanged( this, e );
+				trackBarScroll( this, e );
 			}
 		}
 
@@ -182,9 +182,9 @@ namespace SeltaLia.LabelledControls
 		/// </summary>
 		public event EventHandler TrackBarScroll
 		{
-			add { valueChanged += value; }
+			add { trackBarScroll += value; }
 
-			remove { valueChanged -= value; }
+			remove { trackBarScroll -= value; }
 		}
 
 		void UpdateDescriptionText()
